@@ -21,9 +21,9 @@ namespace BraveBex.VideoUploader
             {
                 for(int i=0;i< args.Length;i++)
                 {
-                    // Arguments are joined with no separator, so a path split on spaces by the
-                    // shell loses its spaces; quote such a path to pass it as one argument.
-                    strfilepath += args[i];
+                    // Arguments are joined with one space between them, so a path split on spaces
+                    // by the shell is put back whole.
+                    strfilepath += (i > 0 ? " " : "") + args[i];
                 }
             }
             bool result= ConvertToStream(strfilepath);
