@@ -51,9 +51,9 @@ namespace BraveBex.VideoUploader
                 {
                     _filePath = filepathname;
                 }
-                string[] strsplit = _filePath.Split('/');
+                string[] strsplit = _filePath.Split('/', '\\');
 
-                // Needs at least five '/'-separated segments after the drive part, for example
+                // Needs at least five '/'- or '\'-separated segments after the drive part, for example
                 // "x/y/z/AGG/CAM/v.mp4" gives aggregator "AGG" and camera "CAM"; fewer segments
                 // throw and the method returns false.
                 agrigatorId = strsplit[3].ToString();

@@ -33,7 +33,7 @@ namespace Stubs
                 {
                     JObject video = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
                     string path = Path.Combine(folder, (string)video["AgreegatorId"], (string)video["CameraId"],
-                        Path.GetFileName((string)video["FilePath"]));
+                        Path.GetFileName(((string)video["FilePath"]).Replace('\\', '/')));
                     Directory.CreateDirectory(Path.GetDirectoryName(path));
                     File.WriteAllBytes(path, video["VideoArray"].ToObject<byte[]>());
                     Console.WriteLine(path);

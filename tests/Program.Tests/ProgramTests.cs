@@ -52,6 +52,8 @@ namespace BraveBex.VideoUploader.Tests
         {
             Assert.Equal("Video uploaded", Run("x/y/z/AGG/CAM/typed.mp4", "x/y/z/AGG/CAM/typed.mp4"));
             Assert.Equal(Video, File.ReadAllBytes(Path.Combine(Saved, "AGG/CAM/typed.mp4")));
+            Assert.Equal("Video uploaded", Run("C:\\x\\y\\z\\AGG\\CAM\\win.mp4", "C:\\x\\y\\z\\AGG\\CAM\\win.mp4"));
+            Assert.Equal(Video, File.ReadAllBytes(Path.Combine(Saved, "AGG/CAM/win.mp4")));
         }
 
         [Fact]
