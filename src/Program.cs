@@ -26,7 +26,7 @@ namespace BraveBex.VideoUploader
                     strfilepath += (i > 0 ? " " : "") + args[i];
                 }
             }
-            bool result= ConvertToStream(strfilepath);
+            bool result= UploadVideo(strfilepath);
             if(result)
                 Console.WriteLine("Video uploaded");
             else
@@ -34,7 +34,7 @@ namespace BraveBex.VideoUploader
 
         }
 
-        private static bool ConvertToStream(string filepathname)
+        private static bool UploadVideo(string filepathname)
         {
             string agrigatorId= string.Empty;
             string cameraId = string.Empty;
