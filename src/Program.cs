@@ -56,8 +56,8 @@ namespace BraveBex.VideoUploader
                 // Needs at least five '/'- or '\'-separated segments after the drive part, for example
                 // "x/y/z/AGG/CAM/v.mp4" gives aggregator "AGG" and camera "CAM"; fewer segments
                 // throw and the method returns false.
-                agrigatorId = strsplit[3].ToString();
-                cameraId = strsplit[4].ToString();
+                agrigatorId = strsplit[3];
+                cameraId = strsplit[4];
                 var client = new HttpClient();
 
                 // The whole file is held in memory and sent base64-encoded inside the JSON, which
