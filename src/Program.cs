@@ -62,13 +62,13 @@ namespace BraveBex.VideoUploader
 
                 // The whole file is held in memory and sent base64-encoded inside the JSON, which
                 // makes the request body about a third larger than the file.
-                var file2 = File.ReadAllBytes(filepathname);
+                var videoBytes = File.ReadAllBytes(filepathname);
 
                 VideoAttributes video = new VideoAttributes();
                 video.FilePath = _filePath;
                 video.AgreegatorId = agrigatorId;
                 video.CameraId = cameraId;
-                video.VideoArray = file2;
+                video.VideoArray = videoBytes;
 
                 string jsonVideoObj = JsonConvert.SerializeObject(video);
                 byte[] bytes = Encoding.UTF8.GetBytes(jsonVideoObj);
@@ -80,11 +80,11 @@ namespace BraveBex.VideoUploader
                 // fails and the method returns false.
                 var video_endpoint = ConfigurationManager.AppSettings["VideoUploaderEndPoint"] + "?";
 
-                var response2 = client.PostAsync(video_endpoint, byteContent).Result;
+                var response = client.PostAsync(video_endpoint, byteContent).Result;
                 // A non-success status throws here, so the method only reaches the return on
                 // success; any failure surfaces as false through the catch.
-                response2.EnsureSuccessStatusCode();
-                return response2.IsSuccessStatusCode;
+                response.EnsureSuccessStatusCode();
+                return response.IsSuccessStatusCode;
             }
             catch (Exception)
             {
